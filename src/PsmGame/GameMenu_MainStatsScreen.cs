@@ -297,7 +297,7 @@ namespace PsmGame
                 row.BorderThickness = 2;
                 m_rows.Add(row);
             }
-            m_table.UpdateLayout(m_renderer);
+            m_table.UpdateLayout(m_renderer, 0, 0);
             m_table.UpdateSize(m_renderer);
 
             var table_layout = new UIFlowLayout();
@@ -341,7 +341,7 @@ namespace PsmGame
             CreateBackPanel();
             CreateBottomRightPanel();
 
-            m_panel.UpdateLayout(m_renderer);
+            m_panel.UpdateLayout(m_renderer, 0, 0);
 
             m_buttonInput = new ButtonInputHelper(m_panel, m_resources.GameTexture, m_backButton, m_backButton);
             // Up/down navigation chains the rows in order; the last row leads to the back button.
@@ -411,7 +411,7 @@ namespace PsmGame
                     break;
             }
 
-            TaskManager.ChangeMainTask(TaskID.eStageStatsScreen);
+            TaskManager.ChangeMainTask((int)GameTaskID.StageStatsScreen);
         }
 
         public override void Update()
@@ -452,7 +452,7 @@ namespace PsmGame
 
                 if (m_buttonInput.IsPressed(m_backButton))
                 {
-                    TaskManager.ChangeMainTask(TaskID.eGameMenuScreen);
+                    TaskManager.ChangeMainTask((int)GameTaskID.StuffMenu);
                     m_soundSystem.Play(m_resources.MenuBackSound, Priority.Low, StealOption.Oldest);
                 }
             }

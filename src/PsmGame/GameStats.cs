@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 
-using Locale;
 
 namespace PsmGame
 {
@@ -43,17 +42,17 @@ namespace PsmGame
 
             if ((modifierBits & GameStatsConstants.STAGE_MODIFIER_DARK) != 0)
             {
-                modifierString += Strings.ModifierLightsOut;
+                modifierString += Locale.Strings.ModifierLightsOut;
             }
 
             if ((modifierBits & GameStatsConstants.STAGE_MODIFIER_ROCKS) != 0)
             {
                 if (modifierString != String.Empty)
                 {
-                    modifierString += String.Format("{0} ", Strings.Comma);
+                    modifierString += String.Format("{0} ", Locale.Strings.Comma);
                 }
 
-                modifierString += Strings.ModifierCaveIn;
+                modifierString += Locale.Strings.ModifierCaveIn;
             }
 
             return modifierString;
@@ -327,6 +326,119 @@ namespace PsmGame
             Int32 coverageBucket = ( percentCoverage + 9 ) / 10 - 1;
             coverageBucket = Math.Max( 0, Math.Min( 9, coverageBucket ) );
             return coverageBucket;
+        }
+    }
+
+    /// <summary>
+    /// Totals of this session's games, as GameStatsRecordCompression.Compress reads them.
+    /// </summary>
+    internal class SessionStats
+    {
+        public UInt32 GamesPlayed { get; set; }
+        public UInt32 UndosUsed { get; set; }
+        public UInt32 DynamiteUsed { get; set; }
+        public UInt32 LightsUsed { get; set; }
+        public UInt32 TotalSeconds { get; set; }
+    }
+
+    /// <summary>
+    /// The records of past games, oldest first, and the totals of this session. This session's
+    /// records carry SessionID, one past the highest session id read back from the profile.
+    /// </summary>
+    internal class GameStats
+    {
+        private List<GameStatsRecord> m_records = new List<GameStatsRecord>();
+
+        public GameStats()
+        {
+            SessionID = 1;
+            SessionStats = new SessionStats();
+        }
+
+        public IEnumerable<GameStatsRecord> Records { get { return m_records; } }
+
+        public UInt32 SessionID { get; private set; }
+
+        public SessionStats SessionStats { get; private set; }
+
+        /// <summary>
+        /// A record's time stamp is in Unix seconds.
+        /// </summary>
+        public static DateTime MakeDateTime( UInt32 timeStamp )
+        {
+            return DateTimeOffset.FromUnixTimeSeconds( timeStamp ).LocalDateTime;
+        }
+
+        public void AddGame( StageID stageID, int modifierMask, int points, int coverage, int moves, uint undosUsed, uint dynamiteUsed, uint lightsUsed, uint seconds )
+        {
+            GameStatsRecord record = new GameStatsRecord();
+            record.StageID = stageID;
+            record.ModifierBits = modifierMask;
+            record.Points = points;
+            record.Coverage = coverage;
+            record.Moves = moves;
+            record.HelpItemUsed = ( Byte )( ( undosUsed + dynamiteUsed + lightsUsed ) != 0 ? 1 : 0 );
+            record.TimeStamp = ( UInt32 )DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            record.SessionID = SessionID;
+            m_records.Add( record );
+
+            SessionStats.GamesPlayed += 1;
+            SessionStats.UndosUsed += undosUsed;
+            SessionStats.DynamiteUsed += dynamiteUsed;
+            SessionStats.LightsUsed += lightsUsed;
+            SessionStats.TotalSeconds += seconds;
+
+            if ( m_records.Count >= Globals.TriggerTrimRecords )
+            {
+                Trim();
+            }
+        }
+
+        /// <summary>
+        /// For each stage and modifier combination, keeps the best Globals.RecordsToKeep by
+        /// coverage, by points and by moves, and the newest Globals.RecordsToKeep; the rest go.
+        /// </summary>
+        private void Trim()
+        {
+            HashSet<GameStatsRecord> kept = new HashSet<GameStatsRecord>();
+
+            foreach ( var group in m_records.GroupBy( record => new { record.StageID, record.ModifierBits } ) )
+            {
+                kept.UnionWith( group.OrderByDescending( record => record.Coverage ).Take( Globals.RecordsToKeep ) );
+                kept.UnionWith( group.OrderByDescending( record => record.Points ).Take( Globals.RecordsToKeep ) );
+                kept.UnionWith( group.OrderByDescending( record => record.Moves ).Take( Globals.RecordsToKeep ) );
+                kept.UnionWith( group.Reverse().Take( Globals.RecordsToKeep ) );
+            }
+
+            m_records.RemoveAll( record => !kept.Contains( record ) );
+        }
+
+        /// <summary>
+        /// The profile's stats block: the record count and version, then the records.
+        /// </summary>
+        public void Write( BinaryWriter writer )
+        {
+            writer.Write( m_records.Count );
+            writer.Write( new GameStatsRecord().Version );
+
+            foreach ( GameStatsRecord record in m_records )
+            {
+                record.Write( writer );
+            }
+        }
+
+        /// <summary>
+        /// Reads count records stored in the given version and adds them after those already held.
+        /// </summary>
+        public void ReadRecords( BinaryReader reader, Int32 version, int count )
+        {
+            for ( int i = 0; i < count; ++i )
+            {
+                GameStatsRecord record = new GameStatsRecord();
+                record.Read( reader, version );
+                m_records.Add( record );
+                SessionID = Math.Max( SessionID, record.SessionID + 1 );
+            }
         }
     }
 }

@@ -1,7 +1,6 @@
 using Local;
 using Local.Renderer;
 using Local.UI;
-using Local.Unicode;
 using System.Diagnostics;
 
 namespace PsmGame
@@ -284,7 +283,7 @@ namespace PsmGame
                     if (m_goToShop)
                     {
                         // Tells the shop to return to stage select.
-                        m_gameContext.ShopScreen.OriginatingTask = GameTaskID.StageSelectMenu;
+                        m_gameContext.ShopScreen.OriginatingTask = (int)GameTaskID.StageSelectMenu;
                         TaskManager.ChangeMainTask((int)GameTaskID.ShopScreen);
                     }
                 }

@@ -150,7 +150,7 @@ namespace PsmGame
                     color);
             }
 
-            graph_panel.UpdateLayout(renderer);
+            graph_panel.UpdateLayout(renderer, 0, 0);
             return graph_panel;
         }
     }

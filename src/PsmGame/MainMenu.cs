@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using Locale;
 using Local;
 using Local.Renderer;
 using Local.Sounds;
-using Local.States;
 using Local.UI;
 using Sce.PlayStation.Core;
 namespace PsmGame
@@ -51,7 +49,7 @@ namespace PsmGame
             UIPanel settingsPanel = m_panel.CreateAddChild<UIPanel>( "settings_panel" );
 
             m_settingsButton = settingsPanel.CreateAddChild<UIButton>( "settings" );
-            m_settingsButton.Configure( m_renderer, m_resources.MediumBoldFont, Strings.MainMenuSettings );
+            m_settingsButton.Configure( m_renderer, m_resources.MediumBoldFont, Locale.Strings.MainMenuSettings );
 
             UIFlowLayout settingsLayout = new UIFlowLayout();
             settingsLayout.SetHorizontalAlignment( UIHorizontalAlignment.Right );
@@ -79,13 +77,13 @@ namespace PsmGame
             m_playButton.Margin = itemMargin;
             m_playButton.MinWidth = minItemWidth;
             m_playButton.MinHeight = minItemHeight;
-            m_playButton.Configure( m_renderer, m_resources.BigBoldFont, Strings.MainMenuPlay );
+            m_playButton.Configure( m_renderer, m_resources.BigBoldFont, Locale.Strings.MainMenuPlay );
 
             m_stuffButton = middlePanel.CreateAddChild<UIButton>( "stuff" );
             m_stuffButton.Margin = itemMargin;
             m_stuffButton.MinWidth = minItemWidth;
             m_stuffButton.MinHeight = minItemHeight;
-            m_stuffButton.Configure( m_renderer, m_resources.BigBoldFont, Strings.MainMenuStuff );
+            m_stuffButton.Configure( m_renderer, m_resources.BigBoldFont, Locale.Strings.MainMenuStuff );
 
             // This equalises the two buttons by copying the wider one's width into both minimums.
             // It relies on Configure having already measured their widths.
@@ -166,19 +164,19 @@ namespace PsmGame
                 {
                     // The task switch is requested before the sound plays. Only one button is
                     // handled per frame because of the else-if chain.
-                    TaskManager.ChangeMainTask( MainTaskID.LEVEL_SELECT );
+                    TaskManager.ChangeMainTask( (int)GameTaskID.StageSelectMenu );
 
                     m_soundSystem.Play( m_resources.MenuSound, Priority.Low, StealOption.Oldest );
                 }
                 else if ( m_buttonInput.IsPressed( m_stuffButton ) )
                 {
-                    TaskManager.ChangeMainTask( MainTaskID.STUFF );
+                    TaskManager.ChangeMainTask( (int)GameTaskID.StuffMenu );
 
                     m_soundSystem.Play( m_resources.MenuSound, Priority.Low, StealOption.Oldest );
                 }
                 else if ( m_buttonInput.IsPressed( m_settingsButton ) )
                 {
-                    TaskManager.ChangeMainTask( MainTaskID.SETTINGS );
+                    TaskManager.ChangeMainTask( (int)GameTaskID.SettingsScreen );
 
                     m_soundSystem.Play( m_resources.MenuSound, Priority.Low, StealOption.Oldest );
                 }

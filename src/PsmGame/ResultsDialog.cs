@@ -341,7 +341,7 @@ namespace PsmGame
 				TaskManager.ChangeForegroundTask(LoTaskManager.NullTask);
 
 				// Retry resets the game in place rather than changing the main task.
-				if (m_nextTask == (int)Tasks.GameScreen)
+				if (m_nextTask == (int)GameTaskID.Game)
 				{
 					m_gameTask.ResetGame();
 				}
@@ -376,7 +376,7 @@ namespace PsmGame
 				}
 				else if (m_buttonInput.IsPressed(m_playAgainButton) == true)
 				{
-					m_nextTask = (int)Tasks.GameScreen;
+					m_nextTask = (int)GameTaskID.Game;
 					FadeOut();
 					m_soundSystem.Play(m_resources.MenuSound, Priority.Low, StealOption.Oldest);
 				}

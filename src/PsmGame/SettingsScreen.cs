@@ -350,7 +350,7 @@ namespace PsmGame
 				}
 				else if (m_buttonInput.IsPressed(m_backButton) == true)
 				{
-					TaskManager.ChangeMainTask((int)Tasks.TitleScreen);
+					TaskManager.ChangeMainTask((int)GameTaskID.MainMenu);
 					m_soundSystem.Play(m_resources.MenuBackSound, Priority.Low, StealOption.Oldest);
 				}
 			}

@@ -420,7 +420,7 @@ namespace PsmGame
             // back and play buttons to exist first.
             UIPanel itemsPanel = ItemsPanelHelper.CreateItemsPanel(m_panel, m_renderer, m_resources.GameTexture,
                                                                    m_resources.TinyFont, itemsFont,
-                                                                   m_gameContext.GameTickets, showKeys: true);
+                                                                   m_gameContext.GameTickets, abbreviate: true);
 
             // Back and play must exist before PositionItemsPanel reads their widths.
             CreateBackPanel();
@@ -635,19 +635,19 @@ namespace PsmGame
                     if (m_stageID == StageID.Small || m_gameContext.GameTickets.AllStagesUnlocked)
                     {
                         // Lets the results dialog return here after the game.
-                        m_gameContext.ResultsDialog.OriginatingTask = TaskID.StageSelectMenu;
-                        TaskManager.ChangeMainTask(TaskID.Gameplay);
+                        m_gameContext.ResultsDialog.OriginatingTask = (int)GameTaskID.StageSelectMenu;
+                        TaskManager.ChangeMainTask((int)GameTaskID.Game);
                     }
                     else
                     {
-                        TaskManager.ChangeForegroundTask(TaskID.StageLockedForeground);
+                        TaskManager.ChangeForegroundTask((int)GameTaskID.GoToShopDialog);
                     }
 
                     m_soundSystem.Play(m_resources.MenuSound, Priority.Low, StealOption.Oldest);
                 }
                 else if (m_buttonInput.IsPressed(m_backButton))
                 {
-                    TaskManager.ChangeMainTask(TaskID.OptionsMenu);
+                    TaskManager.ChangeMainTask((int)GameTaskID.MainMenu);
                     m_soundSystem.Play(m_resources.MenuBackSound, Priority.Low, StealOption.Oldest);
                 }
             }

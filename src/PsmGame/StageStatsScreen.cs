@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Json = Local.Json;
 
 using Local.Renderer;
 using Local.UI;
@@ -497,15 +496,15 @@ namespace PsmGame
                 {
                     // The shop is told which task opened it, presumably so it can return to this
                     // screen.
-                    m_gameContext.ShopScreen.OriginatingTask = (int)GameTasks.StageStats;
-                    TaskManager.ChangeMainTask((int)GameTasks.ShopScreen);
+                    m_gameContext.ShopScreen.OriginatingTask = (int)GameTaskID.StageStatsScreen;
+                    TaskManager.ChangeMainTask((int)GameTaskID.ShopScreen);
                     m_soundSystem.Play(m_resources.MenuSound, Local.Sounds.Priority.Low, Local.Sounds.StealOption.Oldest);
                 }
 
                 // Back
                 if (m_buttonInput.IsPressed(m_backButton))
                 {
-                    TaskManager.ChangeMainTask((int)GameTasks.SettingsScreen);
+                    TaskManager.ChangeMainTask((int)GameTaskID.MainStatsScreen);
                     m_soundSystem.Play(m_resources.MenuBackSound, Local.Sounds.Priority.Low, Local.Sounds.StealOption.Oldest);
                 }
             }

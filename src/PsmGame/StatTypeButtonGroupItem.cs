@@ -1,5 +1,4 @@
 using Local;
-using Local.PSMGraphics.UIHelpers;
 using Local.Renderer;
 using Local.UI;
 

@@ -1,7 +1,6 @@
 using Local;
 using Local.Renderer;
 using Local.UI;
-using Local.Unicode;
 
 namespace PsmGame
 {
@@ -200,7 +199,7 @@ namespace PsmGame
         private void Next()
         {
             // Set on every departure, so the shop returns here no matter which entry was chosen.
-            m_gameContext.ShopScreen.OriginatingTask = GameTaskID.StuffMenu;
+            m_gameContext.ShopScreen.OriginatingTask = (int)GameTaskID.StuffMenu;
             // Help opens as a foreground task over this menu; statistics and shop replace the main
             // task.
             if (m_nextTask == GameTaskID.HelpDialog)
@@ -269,7 +268,7 @@ namespace PsmGame
                 }
                 else if (m_buttonInput.IsPressed(m_backButton))
                 {
-                    TaskManager.ChangeMainTask((int)GameTaskID.StageSelectStart);
+                    TaskManager.ChangeMainTask((int)GameTaskID.MainMenu);
                     m_soundSystem.Play(m_resources.MenuBackSound,
                                 Local.Sounds.Priority.Low,
                                 Local.Sounds.StealOption.Oldest);

@@ -336,7 +336,7 @@ namespace Local.Renderer
     {
       if (texture != null)
       {
-        if (filter == LoFilteringMode.Nearest)
+        if (filter == LoFilteringMode.None)
           texture.m_texture.SetFilter(TextureFilterMode.Nearest);
         else if (filter == LoFilteringMode.Filtered)
           texture.m_texture.SetFilter(TextureFilterMode.Linear);

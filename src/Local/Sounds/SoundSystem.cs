@@ -361,7 +361,7 @@ namespace Local.Sounds
 				}
 
 				PlayingSound toSteal = null;
-				if (steal == StealOption.Lowest)
+				if (steal == StealOption.Droppable)
 				{
 					if (lowestPriority != null)
 					{
