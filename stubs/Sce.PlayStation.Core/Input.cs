@@ -82,7 +82,8 @@ namespace Sce.PlayStation.Core.Input
     /// taken per frame (a frame starts at SystemEvents.CheckEvents):
     ///   touch X Y   a touch at screen pixel X, Y: Down this frame, Up the next
     ///   press NAME  a GamePadButtons name: held and down this frame, up the next
-    ///   stick X Y   the left analog stick (-1..1) this frame
+    ///   stick X Y [NAME]  the left analog stick (-1..1) this frame, with a button pressed as by
+    ///               press, so that a move along the stick and Enter fall in one frame
     ///   wait N      N frames with no input (counting this one)
     ///   quit        the process exits with 0
     /// The frame that releases a touch or press takes no command. Blank lines and lines starting
@@ -297,17 +298,17 @@ namespace Sce.PlayStation.Core.Input
             float x;
             float y;
             NumberStyles styles = NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint;
-            if (words.Length != 3
+            if ((words.Length != 3 && words.Length != 4)
                 || !float.TryParse(words[1], styles, CultureInfo.InvariantCulture, out x)
                 || !float.TryParse(words[2], styles, CultureInfo.InvariantCulture, out y)
                 || x < -1.0f || x > 1.0f || y < -1.0f || y > 1.0f)
             {
-                return "expected: stick X Y (each -1..1)";
+                return "expected: stick X Y [NAME] (each -1..1)";
             }
 
             pad.AnalogLeftX = x;
             pad.AnalogLeftY = y;
-            return null;
+            return words.Length == 4 ? TakePress(new[] { "press", words[3] }, ref pad) : null;
         }
 
         private static bool IsLetters(string word)

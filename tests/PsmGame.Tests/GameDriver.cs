@@ -115,6 +115,14 @@ namespace PsmGame.Tests
             Touch(x, y);
         }
 
+        /// <summary>The task running on a layer: 1 main, 2 foreground.</summary>
+        public LoTaskInterface Task(int layer)
+        {
+            object manager = typeof(BootTask).GetField("m_taskManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Boot);
+            var contexts = (TaskContext[])typeof(LoTaskManager).GetField("m_contexts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            return contexts[layer].m_task;
+        }
+
         private static int Field(object target, string name)
         {
             return (int)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
