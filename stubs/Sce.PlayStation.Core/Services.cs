@@ -187,6 +187,15 @@ namespace Sce.PlayStation.Core.Services
             }
         }
 
+        /// <summary>For tests only: withdraws every ticket GrantTicketForTests gave.</summary>
+        public static void WithdrawTicketsForTests()
+        {
+            lock (s_lock)
+            {
+                s_tickets.Clear();
+            }
+        }
+
         private void Finish(CommonDialogResult result)
         {
             Result = result;

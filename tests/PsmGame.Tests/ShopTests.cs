@@ -1,3 +1,4 @@
+using System;
 using Local;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Services;
@@ -5,8 +6,15 @@ using Xunit;
 
 namespace PsmGame.Tests
 {
-    public class ShopTests
+    public class ShopTests : IDisposable
     {
+        /// <summary>After each test: what it granted is withdrawn, and the saves it made deleted.</summary>
+        public void Dispose()
+        {
+            InAppPurchaseDialog.WithdrawTicketsForTests();
+            GameDriver.DeleteSaves();
+        }
+
         /// <summary>Main menu, Stuff, Shop.</summary>
         private static void OpenShopFromStuff(GameDriver game)
         {
