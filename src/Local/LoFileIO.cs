@@ -134,6 +134,8 @@ namespace Local
             }
             catch (Exception)
             {
+                // A failed write is passed on, so the caller never takes it for a save.
+                throw;
             }
         }
 	}

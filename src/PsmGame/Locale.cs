@@ -39,13 +39,13 @@ namespace PsmGame
 
 		public static LanguageID ConvertToLanguageID(int languageIDInt)
 		{
-			// Assumes Test is the last enum value. Wrapping lets -1 map to the last entry, which
-			// allows cycling backwards through languages in settings.
-			int languageCount = ((int)LanguageID.Test + 1);
+			// Assumes Test is the last enum value and counts only the languages before it. Wrapping
+			// lets -1 map to the last of them, which allows cycling backwards in settings.
+			int languageCount = (int)LanguageID.Test;
 
             LanguageID languageID = (LanguageID)((languageIDInt + languageCount) % languageCount);
 
-			// Test is never returned, so cycling skips straight to English.
+			// Test is never returned.
 			if (languageID == LanguageID.Test)
 			{
 				languageID = LanguageID.English;

@@ -301,14 +301,14 @@ namespace PsmGame
 			m_coveragePercentLabel.Text = string.Format("{0}%", score.Coverage);
 			m_coveragePointsLabel.Text = string.Format("{0}", score.CoveragePoints);
 			
-			// Shown with one decimal, e.g. 25 percent gives "x1.3" because 1.25 is rounded.
-			m_sizeBonusRatioLabel.Text = string.Format("x{0:F1}", 1.0f + factory.SizeBonusPercent/100.0f);
+			// Shown with two decimals, e.g. 25 percent gives "x1.25", as the "x0.00" column allows.
+			m_sizeBonusRatioLabel.Text = string.Format("x{0:F2}", 1.0f + factory.SizeBonusPercent/100.0f);
 			m_sizeBonusPointsLabel.Text = string.Format("{0}", score.SizeBonusPoints);
 			
-			m_darkBonusRatioLabel.Text = string.Format("x{0:F1}", 1.0f + factory.DarkBonusPercent/100.0f);
+			m_darkBonusRatioLabel.Text = string.Format("x{0:F2}", 1.0f + factory.DarkBonusPercent/100.0f);
 			m_darkBonusPointsLabel.Text = string.Format("{0}", score.DarkBonusPoints);
 			
-			m_rocksBonusRatioLabel.Text = string.Format("x{0:F1}", 1.0f + factory.RocksBonusPercent/100.0f);
+			m_rocksBonusRatioLabel.Text = string.Format("x{0:F2}", 1.0f + factory.RocksBonusPercent/100.0f);
 			m_rocksBonusPointsLabel.Text = string.Format("{0}", score.RocksBonusPoints);
 			
 			m_movesCountLabel.Text = string.Format("{0}", score.Moves);

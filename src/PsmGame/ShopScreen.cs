@@ -386,7 +386,7 @@ namespace PsmGame
             // Bottom-aligns the items panel with the back button row. A panel shorter than that
             // row is centred vertically within it. For example, with a row 40 high and a panel 30
             // high, the panel sits 35 pixels above the bottom.
-            panel.RelativeY = m_panel.Height - Math.Max (panel.Height, height + (height - panel.Height) / 2);
+            panel.RelativeY = m_panel.Height - Math.Max (panel.Height, height - (height - panel.Height) / 2);
         }
 
         public override void Start ()

@@ -381,8 +381,8 @@ namespace PsmGame
             panel.RelativeX -= m_playButton.Width / 2;
 
             // Sits at the bottom. A panel shorter than the button row is centred vertically in it.
-            // For example, with row 44 and panel 20: 44 + 12 = 56 above the bottom.
-            panel.RelativeY = m_panel.Height - Math.Max(panel.Height, backPlayButtonsHeight + ((backPlayButtonsHeight - panel.Height) / 2));
+            // For example, with row 44 and panel 20: 44 - 12 = 32 above the bottom.
+            panel.RelativeY = m_panel.Height - Math.Max(panel.Height, backPlayButtonsHeight - ((backPlayButtonsHeight - panel.Height) / 2));
         }
 
         #endregion
@@ -490,8 +490,8 @@ namespace PsmGame
             // Writes the choices back. The file is rewritten only when the settings report a
             // change.
             m_gameContext.GameSettings.StageID = m_stageID;
-            m_gameContext.GameSettings.EnableDarkness = m_stageSettings.EnableDarkness;
-            m_gameContext.GameSettings.EnableRocks = m_stageSettings.EnableRocks;
+            m_gameContext.GameSettings.EnableDarkness = m_gameContext.StageSettings.EnableDarkness;
+            m_gameContext.GameSettings.EnableRocks = m_gameContext.StageSettings.EnableRocks;
 
             if (m_gameContext.GameSettings.IsDirty)
             {

@@ -355,6 +355,14 @@ namespace PsmGame.Tests
                 Assert.Equal(StageID.Large, game.Context.GameSettings.StageID);
                 Assert.True(game.Context.GameSettings.EnableDarkness);
                 Assert.False(game.Context.GameSettings.EnableRocks);
+
+                // Shutdown before Stop, an order the menu allows, still writes the choices back.
+                game.Press(GamePadButtons.Enter);
+                game.Context.StageSettings.EnableRocks = true;
+                game.Context.StageSelectMenu.Shutdown();
+                game.Context.StageSelectMenu.Stop();
+                Assert.True(game.Context.GameSettings.EnableRocks);
+                Assert.False(game.Context.GameSettings.IsDirty);
             }
         }
 

@@ -119,6 +119,9 @@ namespace PsmGame.Tests
                 LoFileIO.WriteFile(plainFile, payload, false);
                 Assert.Equal(payload, File.ReadAllBytes(plainFile));
                 Assert.Equal(payload, LoFileIO.ReadFile(plainFile, false));
+
+                // A write that fails is not taken for a save.
+                Assert.ThrowsAny<IOException>(() => LoFileIO.WriteFile(Path.Combine(plainFile + ".missing", "save.sav"), payload, false));
             }
             finally
             {

@@ -319,9 +319,9 @@ namespace Local.Renderer
                 // recreate texture as it has the wrong size
                 if (c_forceNewTexture || m_texture == null || m_texture.Width != m_width || m_texture.Height != m_height)
                 {
-                    // This runs with m_texture null on the first call. UnloadTexture has to accept
-                    // null for that case.
-                    m_renderer.UnloadTexture(m_texture);
+                    // Texture parts may still use the old texture, so it is unloaded at the next
+                    // Reset. On the first call there is none.
+                    m_textureToDelete = m_texture;
                     m_texture = null;
 
                     m_texturePsm = new Texture2D(m_width, m_height, false, PixelFormat.Rgba);

@@ -659,6 +659,11 @@ namespace Local.Renderer
             {
               m_programDiscard = new ShaderProgram("/Application/resources/shaders/shader_discard.cgx");
             }
+            // Uniforms are set by index, so it takes the main shader's bindings.
+            m_programDiscard.SetUniformBinding((int)Uniforms.WorldViewProj, "u_WorldViewProj");
+            m_programDiscard.SetUniformBinding((int)Uniforms.ColorKeyEnable, "u_colorKeyEnable");
+            m_programDiscard.SetUniformBinding((int)Uniforms.ColorKey, "u_colorKey");
+            m_programDiscard.SetUniformBinding((int)Uniforms.TextureEnable, "u_textureEnable");
           }
           shaderProgram = m_programDiscard;
         }

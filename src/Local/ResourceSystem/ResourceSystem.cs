@@ -173,10 +173,10 @@ namespace Local.ResourceSystem
 				m_queuedFontLoads.RemoveAt(0);
 			}
 			
-			// Top level update lets us batch requests efficiently
+			// Top level update lets us batch requests efficiently: each kind advances every pass
 			bool busy =
-				UpdateLoadTextureResource(m_currentTextureLoad) ||
-				UpdateLoadSoundResource(m_currentSoundLoad) ||
+				UpdateLoadTextureResource(m_currentTextureLoad) |
+				UpdateLoadSoundResource(m_currentSoundLoad) |
 				UpdateLoadFontResource(m_currentFontLoad);
 			return busy;
 		}

@@ -63,7 +63,7 @@ namespace Local.UI
                 // 1250 ms with a 500 ms interval the iteration is 1 and the ratio is 0.5.
                 long animationIteration = ((totalElapsedMilliseconds / AnimationInterval) % 2);
                 
-                long intervalMilliseconds = (s_animationTimer.ElapsedMilliseconds % AnimationInterval);
+                long intervalMilliseconds = (totalElapsedMilliseconds % AnimationInterval);
                 float animRatio = (intervalMilliseconds * InverseAnimationInterval);
                 
                 float[] lerpedCol = ((animationIteration == 0) ? Lerp(ColorA, ColorB, animRatio) : Lerp(ColorA, ColorB, 1.0f - animRatio));

@@ -67,7 +67,7 @@ namespace Local.UI
                 int texW = (int)(96 * 2 * dlToSafeDimensionsRatio);
                 int texH = (int)(64 * 2 * dlToSafeDimensionsRatio);
                 
-                int topX = Target.AbsoluteX + Math.Max(Target.Width / 2, Target.Width - Padding) - texOffY;
+                int topX = Target.AbsoluteX + Math.Max(Target.Width / 2, Target.Width - Padding) - texOffX;
                 int topY = Target.AbsoluteY + ((Target.Height / 2)) - texOffY;
                 
                 bool flip = false;
@@ -99,7 +99,7 @@ namespace Local.UI
 
                 long animationIteration = ((totalElapsedMilliseconds / AnimationInterval) % 2);
                 
-                long intervalMilliseconds = (s_animationTimer.ElapsedMilliseconds % AnimationInterval);
+                long intervalMilliseconds = (totalElapsedMilliseconds % AnimationInterval);
                 float animRatio = (intervalMilliseconds * InverseAnimationInterval);
                 
                 // The bounce offset goes 0 to range on even intervals and range to 0 on odd
