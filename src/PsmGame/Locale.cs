@@ -39,17 +39,12 @@ namespace PsmGame
 
 		public static LanguageID ConvertToLanguageID(int languageIDInt)
 		{
-			// Assumes Test is the last enum value and counts only the languages before it. Wrapping
-			// lets -1 map to the last of them, which allows cycling backwards in settings.
+			// Assumes Test is the last enum value and counts only the languages before it, so Test is
+			// never returned. Wrapping lets -1 map to the last of them, which allows cycling
+			// backwards in settings.
 			int languageCount = (int)LanguageID.Test;
 
             LanguageID languageID = (LanguageID)((languageIDInt + languageCount) % languageCount);
-
-			// Test is never returned.
-			if (languageID == LanguageID.Test)
-			{
-				languageID = LanguageID.English;
-			}
 
 			return languageID;
 		}

@@ -145,10 +145,7 @@ namespace Local.Renderer
         }
       }
 
-      m_program.SetUniformBinding((int)Uniforms.WorldViewProj, "u_WorldViewProj");
-      m_program.SetUniformBinding((int)Uniforms.ColorKeyEnable, "u_colorKeyEnable");
-      m_program.SetUniformBinding((int)Uniforms.ColorKey, "u_colorKey");
-      m_program.SetUniformBinding((int)Uniforms.TextureEnable, "u_textureEnable");
+      SetUniformBindings(m_program);
 
       m_inBeginEnd = false;
       m_dirtyBits = 0;
@@ -235,6 +232,18 @@ namespace Local.Renderer
         m_programDiscard.Dispose();
         m_programDiscard = null;
       }
+    }
+
+    /// <summary>
+    /// Uniforms are set by index on whichever shader is selected, so both shaders take these
+    /// bindings.
+    /// </summary>
+    private static void SetUniformBindings(ShaderProgram program)
+    {
+      program.SetUniformBinding((int)Uniforms.WorldViewProj, "u_WorldViewProj");
+      program.SetUniformBinding((int)Uniforms.ColorKeyEnable, "u_colorKeyEnable");
+      program.SetUniformBinding((int)Uniforms.ColorKey, "u_colorKey");
+      program.SetUniformBinding((int)Uniforms.TextureEnable, "u_textureEnable");
     }
 
     private void CheckInBeginEnd()
@@ -659,11 +668,7 @@ namespace Local.Renderer
             {
               m_programDiscard = new ShaderProgram("/Application/resources/shaders/shader_discard.cgx");
             }
-            // Uniforms are set by index, so it takes the main shader's bindings.
-            m_programDiscard.SetUniformBinding((int)Uniforms.WorldViewProj, "u_WorldViewProj");
-            m_programDiscard.SetUniformBinding((int)Uniforms.ColorKeyEnable, "u_colorKeyEnable");
-            m_programDiscard.SetUniformBinding((int)Uniforms.ColorKey, "u_colorKey");
-            m_programDiscard.SetUniformBinding((int)Uniforms.TextureEnable, "u_textureEnable");
+            SetUniformBindings(m_programDiscard);
           }
           shaderProgram = m_programDiscard;
         }
