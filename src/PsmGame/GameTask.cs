@@ -653,9 +653,7 @@ namespace PsmGame
 				if ( m_sideBarHelpButton.IsInside( touchX, touchY ) )
 				{
 					m_soundSystem.Play( m_resources.MenuSound, Priority.Low, StealOption.Oldest );
-					// Switches to another task by its number; the meaning of these numbers lives
-					// with the task manager.
-					TaskManager.ChangeForegroundTask( 7 );
+					TaskManager.ChangeForegroundTask( (int)GameTaskID.HelpDialog );
 				}
 				else if ( m_sideBarUndoButton.IsInside( touchX, touchY ) )
 				{
@@ -671,7 +669,7 @@ namespace PsmGame
 						m_isUseDynamiteDialogVisible = true;
 						m_dynamiteBlinkTimer.Reset();
 						m_dynamiteBlinkTimer.Start();
-						TaskManager.ChangeForegroundTask( 10 );
+						TaskManager.ChangeForegroundTask( (int)GameTaskID.UseDynamiteMiniDialog );
 						m_soundSystem.Play( m_resources.MenuSound, Priority.Low, StealOption.Oldest );
 					}
 				}
@@ -682,7 +680,7 @@ namespace PsmGame
 						m_isUseLightDialogVisible = true;
 						m_lightBlinkTimer.Reset();
 						m_lightBlinkTimer.Start();
-						TaskManager.ChangeForegroundTask( 9 );
+						TaskManager.ChangeForegroundTask( (int)GameTaskID.UseLightMiniDialog );
 						m_soundSystem.Play( m_resources.MenuSound, Priority.Low, StealOption.Oldest );
 					}
 				}
@@ -723,7 +721,7 @@ namespace PsmGame
 				GameSaveData.WriteProfile( m_gameContext.GameTickets, m_gameStats );
 			}
 
-			TaskManager.ChangeForegroundTask( 8 );
+			TaskManager.ChangeForegroundTask( (int)GameTaskID.ResultsDialog );
 		}
 
 		/// <summary>

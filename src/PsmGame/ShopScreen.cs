@@ -430,9 +430,9 @@ namespace PsmGame
         private void OnError ()
         {
             m_state = ShopState.IdleError;
-            // Task 14 is started as a foreground task while the shop stays the main task. The
-            // dialog later clears the foreground task and leaves the shop.
-            TaskManager.ChangeForegroundTask (14);
+            // The error dialog is started as a foreground task while the shop stays the main task.
+            // The dialog later clears the foreground task and leaves the shop.
+            TaskManager.ChangeForegroundTask ((int)GameTaskID.ShopErrorDialog);
         }
 
         private void RefreshStart ()
