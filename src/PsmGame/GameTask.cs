@@ -743,14 +743,14 @@ namespace PsmGame
 
 				if ( direction != -1 )
 				{
-					int nexSelectedCellX = m_state.SelectedCellX + Globals.Sine( direction );
-					int nexSelectedCellY = m_state.SelectedCellY - Globals.Cosine( direction );
+					int nextSelectedCellX = m_state.SelectedCellX + Globals.Sine( direction );
+					int nextSelectedCellY = m_state.SelectedCellY - Globals.Cosine( direction );
 
-					if ( m_state.Grid.IsCellValid( nexSelectedCellX, nexSelectedCellY ) )
+					if ( m_state.Grid.IsCellValid( nextSelectedCellX, nextSelectedCellY ) )
 					{
 						m_hasHighlightedCell = true;
-						m_highlightedCellX = nexSelectedCellX;
-						m_highlightedCellY = nexSelectedCellY;
+						m_highlightedCellX = nextSelectedCellX;
+						m_highlightedCellY = nextSelectedCellY;
 					}
 
 					isUsed = true;
@@ -915,9 +915,9 @@ namespace PsmGame
 				// blink between the current grid and what the grid
 				// will look like after the dynamite is used
 
-				int millis = (int)( m_dynamiteBlinkTimer.ElapsedMilliseconds / Globals.PreviewBlinkMillis );
+				int blinkPhase = (int)( m_dynamiteBlinkTimer.ElapsedMilliseconds / Globals.PreviewBlinkMillis );
 
-				if ( ( millis % 2 ) == 0 )
+				if ( ( blinkPhase % 2 ) == 0 )
 				{
 					m_gameRenderer.DrawGrid( displayList, m_gridRenderXOffset, m_gridRenderYOffset, m_state );
 				}
@@ -948,9 +948,9 @@ namespace PsmGame
 
 				// flash the extra range that will be visible after light has been used
 
-				int millis = (int)( m_lightBlinkTimer.ElapsedMilliseconds / Globals.PreviewBlinkMillis );
+				int blinkPhase = (int)( m_lightBlinkTimer.ElapsedMilliseconds / Globals.PreviewBlinkMillis );
 
-				if ( ( millis % 2 ) != 0 )
+				if ( ( blinkPhase % 2 ) != 0 )
 				{
 					for ( int y = 0; y < m_state.Grid.Height; ++y )
 					{
