@@ -348,8 +348,7 @@ namespace PsmGame
 				int cellY = i / m_stageSettings.Width;
 				var cell = m_state.Grid.GetCell( cellX, cellY );
 
-				int value = cellValues[i];
-				InitialiseCell( cell, value );
+				InitialiseCell( cell, cellValues[i] );
 			}
 
 			// state
@@ -931,7 +930,6 @@ namespace PsmGame
 					{
 						for ( int x = 0; x < m_state.Grid.Width; ++x )
 						{
-							var cell = m_state.Grid.GetCell( x, y );
 							int distanceToSelectedCell = GetDistanceToSelectedCell( x, y );
 
 							if ( distanceToSelectedCell <= m_stageSettings.DynamiteRange )
@@ -956,7 +954,6 @@ namespace PsmGame
 					{
 						for ( int x = 0; x < m_state.Grid.Width; ++x )
 						{
-							var cell = m_state.Grid.GetCell( x, y );
 							int distanceToSelectedCell = GetDistanceToSelectedCell( x, y );
 
 							// Highlights the doubled tunnel range that the lantern would reveal.
