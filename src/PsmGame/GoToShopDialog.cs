@@ -238,10 +238,10 @@ namespace PsmGame
             // Is the fade-in active?
             if (m_fadeIn)
             {
-                // Get the elapsed time.
-                long elapsedMillis =
+                // Get the remaining time.
+                long remainingMillis =
                             Globals.FadeInMillis - m_timer.ElapsedMilliseconds;
-                if (elapsedMillis <= 0.0f)
+                if (remainingMillis <= 0.0f)
                 {
                     // stop fade-in
                     m_fadeIn = false;
@@ -255,7 +255,7 @@ namespace PsmGame
                 {
                     // update layout
                     float progress =
-                                ((float)(Globals.FadeInMillis) - elapsedMillis) /
+                                ((float)(Globals.FadeInMillis) - remainingMillis) /
                                 ((float)(Globals.FadeInMillis));
                     // The panel starts one full height above the screen and slides down to zero.
                     int shift = (int)(-m_panel.Height * (1.0f-progress));
@@ -267,10 +267,10 @@ namespace PsmGame
             // Is the fade-out active?
             if (m_fadeOut)
             {
-                // Get the elapsed time.
-                long elapsedMillis =
+                // Get the remaining time.
+                long remainingMillis =
                             Globals.FadeOutMillis - m_timer.ElapsedMilliseconds;
-                if (elapsedMillis <= 0.0f)
+                if (remainingMillis <= 0.0f)
                 {
                     // stop fade-out
                     m_fadeOut = false;
@@ -291,7 +291,7 @@ namespace PsmGame
                 {
                     // update layout
                     float progress =
-                                ((float)(Globals.FadeOutMillis) - elapsedMillis) /
+                                ((float)(Globals.FadeOutMillis) - remainingMillis) /
                                 ((float)(Globals.FadeOutMillis));
                     // Fade-out mirrors fade-in, sliding the panel up from zero to one full height.
                     int shift = (int)(-m_panel.Height * progress);

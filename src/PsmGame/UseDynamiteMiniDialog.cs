@@ -170,11 +170,10 @@ namespace PsmGame
         {
             if (m_fadeIn)
             {
-                // Despite its name, this holds the time remaining, not the time elapsed; zero or
-                // below means the transition is over.
-                long elapsedMillis = Globals.FadeInMillis - m_timer.ElapsedMilliseconds;
+                // Time left in the slide-in; zero or below means the transition is over.
+                long remainingMillis = Globals.FadeInMillis - m_timer.ElapsedMilliseconds;
 
-                if (elapsedMillis <= 0)
+                if (remainingMillis <= 0)
                 {
                     m_fadeIn = false;
                     m_panel.UpdateLayout(m_renderer, 0, 0);
@@ -182,7 +181,7 @@ namespace PsmGame
                 }
                 else
                 {
-                    float amount = (float)(Globals.FadeInMillis - elapsedMillis) / (float)Globals.FadeInMillis;
+                    float amount = (float)(Globals.FadeInMillis - remainingMillis) / (float)Globals.FadeInMillis;
                     // The offset goes from the full panel height, hidden below the screen, down to
                     // 0 as the slide completes, e.g. halfway through a 40-pixel strip gives 20.
                     int bottomOffset = (int)(m_panel.Height - m_panel.Height * amount);
@@ -194,9 +193,9 @@ namespace PsmGame
             // FadeIn and FadeOut always clear the other flag.
             if (m_fadeOut)
             {
-                long elapsedMillis = Globals.FadeOutMillis - m_timer.ElapsedMilliseconds;
+                long remainingMillis = Globals.FadeOutMillis - m_timer.ElapsedMilliseconds;
 
-                if (elapsedMillis <= 0)
+                if (remainingMillis <= 0)
                 {
                     m_fadeOut = false;
                     m_visible = false;
@@ -206,7 +205,7 @@ namespace PsmGame
                 }
                 else
                 {
-                    float amount = (float)(Globals.FadeOutMillis - elapsedMillis) / (float)Globals.FadeOutMillis;
+                    float amount = (float)(Globals.FadeOutMillis - remainingMillis) / (float)Globals.FadeOutMillis;
                     // The reverse of the slide-in: the offset grows from 0 to the full height as
                     // time passes.
                     int bottomOffset = (int)(m_panel.Height - m_panel.Height * (1f - amount));
