@@ -22,7 +22,7 @@ namespace PsmGame
         private bool m_fadeOut;
         private bool m_visible;
         private UIPanel m_panel;
-        private UIButton m_noButton;
+        private UIButton m_backButton;
         private ButtonInputHelper m_buttonInput;
 
         public ShopErrorDialog ()
@@ -96,8 +96,8 @@ namespace PsmGame
             panel.Width = m_panel.Width;
             panel.Height = m_panel.Height;
 
-            m_noButton = panel.CreateAddChild<UIButton> ("back");
-            m_noButton.Configure (m_renderer,
+            m_backButton = panel.CreateAddChild<UIButton> ("back");
+            m_backButton.Configure (m_renderer,
                                     m_resources.MediumBoldFont,
                                     Locale.Strings.ButtonBack);
 
@@ -120,8 +120,8 @@ namespace PsmGame
             CreateBottomLeftPanel ();
 
             m_panel.UpdateLayout (m_renderer, 0, 0);
-            m_buttonInput = new ButtonInputHelper (m_panel, m_resources.GameTexture, m_noButton, m_noButton);
-            m_buttonInput.AddElement (m_noButton, null, null, null, null);
+            m_buttonInput = new ButtonInputHelper (m_panel, m_resources.GameTexture, m_backButton, m_backButton);
+            m_buttonInput.AddElement (m_backButton, null, null, null, null);
 
             // The Back button stays hidden and ignores input until the slide-in finishes.
             FadeIn ();
@@ -130,7 +130,7 @@ namespace PsmGame
         public override void Stop ()
         {
             m_panel = null;
-            m_noButton = null;
+            m_backButton = null;
             m_buttonInput = null;
         }
 
@@ -139,7 +139,7 @@ namespace PsmGame
             m_fadeIn = true;
             m_fadeOut = false;
             m_visible = true;
-            m_noButton.Visible = false;
+            m_backButton.Visible = false;
             m_buttonInput.Visible = false;
             m_timer.Reset ();
             m_timer.Start ();
@@ -150,7 +150,7 @@ namespace PsmGame
             m_fadeIn = false;
             m_fadeOut = true;
             m_visible = true;
-            m_noButton.Visible = false;
+            m_backButton.Visible = false;
             m_buttonInput.Visible = false;
             m_timer.Reset ();
             m_timer.Start ();
@@ -167,7 +167,7 @@ namespace PsmGame
                 {
                     m_fadeIn = false;
                     m_panel.UpdateLayout (m_renderer, 0, 0);
-                    m_noButton.Visible = true;
+                    m_backButton.Visible = true;
                     m_buttonInput.Visible = true;
                 }
                 else
@@ -211,7 +211,7 @@ namespace PsmGame
             {
                 m_buttonInput.Update ();
 
-                if (m_buttonInput.IsPressed (m_noButton))
+                if (m_buttonInput.IsPressed (m_backButton))
                 {
                     FadeOut ();
                     m_soundSystem.Play (m_resources.MenuBackSound,
