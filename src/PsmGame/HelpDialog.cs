@@ -166,12 +166,12 @@ namespace PsmGame
             // Scale that fits the first help texture to the panel width, then adjusted by the
             // renderer width against a 960-pixel reference; all pages reuse this scale, so they
             // are assumed to share its width.
-            float m_middleScale = (float)m_resources.HelpTexture0.Width / (float)mainPanel.Width;
-            m_middleScale = m_middleScale * m_renderer.Width / 960f;
+            float middleScale = (float)m_resources.HelpTexture0.Width / (float)mainPanel.Width;
+            middleScale = middleScale * m_renderer.Width / 960f;
 
             m_middleHelpTexture = mainPanel.CreateAddChild<Local.UI.UITexture>("texture");
             m_middleHelpTexture.Margin = 0;
-            m_middleHelpTexture.Configure(m_resources.HelpTexture0, mainPanel.Width, mainPanel.Height, m_middleScale);
+            m_middleHelpTexture.Configure(m_resources.HelpTexture0, mainPanel.Width, mainPanel.Height, middleScale);
 
             m_bottomHelpLabel = mainPanel.CreateAddChild<Local.UI.UILabel>("bottom_help_label");
             m_bottomHelpLabel.MinHeight = font.Size * 2;

@@ -51,18 +51,18 @@ namespace PsmGame
             // Cuts a 64x64 icon from the game texture atlas at the given top-left position.
             texture.ConfigureAtlas(renderer, gameTexture, atlasX, atlasY, 64, 64);
 
-            var label2 = inner.CreateAddChild<Local.UI.UILabel>(name + "_q_label");
-            label2.Margin = 0;
+            var quantityLabel = inner.CreateAddChild<Local.UI.UILabel>(name + "_q_label");
+            quantityLabel.Margin = 0;
             // The label is first filled with the text for Globals.MaxUndos so layout and size are
             // computed from that width; the real quantity is set only after layout.
-            label2.Configure(renderer, quantityFont, FormatLabel(Globals.MaxUndos, abbreviate), Local.Renderer.LoColorConstants.Black);
+            quantityLabel.Configure(renderer, quantityFont, FormatLabel(Globals.MaxUndos, abbreviate), Local.Renderer.LoColorConstants.Black);
 
 
-            var undoLayout = new Local.UI.UIFlowLayout();
-            undoLayout.SetOrientation(Local.UI.UIOrientation.Horizontal);
-            undoLayout.SetHorizontalAlignment(Local.UI.UIHorizontalAlignment.Middle);
-            undoLayout.SetVerticalAlignment(Local.UI.UIVerticalAlignment.Middle);
-            inner.Layout = undoLayout;
+            var innerLayout = new Local.UI.UIFlowLayout();
+            innerLayout.SetOrientation(Local.UI.UIOrientation.Horizontal);
+            innerLayout.SetHorizontalAlignment(Local.UI.UIHorizontalAlignment.Middle);
+            innerLayout.SetVerticalAlignment(Local.UI.UIVerticalAlignment.Middle);
+            inner.Layout = innerLayout;
             inner.UpdateLayout(renderer, 0, 0);
             inner.UpdateSize(renderer);
 
@@ -78,7 +78,7 @@ namespace PsmGame
 
             // Set after layout so a shorter real count does not shrink or shift the column already
             // sized above.
-            label2.Text = FormatLabel(quantity, abbreviate);
+            quantityLabel.Text = FormatLabel(quantity, abbreviate);
         }
 
         public static Local.UI.UIPanel CreateItemsPanel(Local.UI.UIPanel parentPanel,

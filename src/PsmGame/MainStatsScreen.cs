@@ -143,10 +143,10 @@ namespace PsmGame
             m_detailsButton.Configure(m_renderer, m_resources.MediumBoldFont, string.Format("{0} >", Locale.Strings.ButtonDetails));
             GameColorConstants.HintButtonColors(m_detailsButton);
 
-            var back_layout = new UIFlowLayout();
-            back_layout.SetHorizontalAlignment(UIHorizontalAlignment.Right);
-            back_layout.SetVerticalAlignment(UIVerticalAlignment.Bottom);
-            br_panel.Layout = back_layout;
+            var br_layout = new UIFlowLayout();
+            br_layout.SetHorizontalAlignment(UIHorizontalAlignment.Right);
+            br_layout.SetVerticalAlignment(UIVerticalAlignment.Bottom);
+            br_panel.Layout = br_layout;
         }
 
         private UITableRow CreateHeadingRow(UITable table, LoFont font, LoFont col3Font, float[] borderColor, float[] backgroundColor, float[] textColor, string col0, string col1, string col2, string col3)
@@ -176,8 +176,8 @@ namespace PsmGame
         {
             var row = table.CreateAddRow();
             row.VerticalAlignment = UIVerticalAlignment.Middle;
-            var btn = row.CreateAddLabel(m_renderer, font, labelTextColor, col0);
-            btn.HorizontalAlignment = UIHorizontalAlignment.Middle;
+            var label = row.CreateAddLabel(m_renderer, font, labelTextColor, col0);
+            label.HorizontalAlignment = UIHorizontalAlignment.Middle;
             var labelFont = font;
             var btn1 = row.CreateAddButton(m_renderer, labelFont, buttonTextColor, col1);
             btn1.Background = borderColor;
@@ -213,10 +213,10 @@ namespace PsmGame
                     row.BackgroundColor = GameColorConstants.LightPastelYellow;
                     if (row.Columns.Count > 0)
                     {
-                        var labelBtn = row.Columns[0].Element as UILabel;
-                        if (labelBtn != null)
+                        var label = row.Columns[0].Element as UILabel;
+                        if (label != null)
                         {
-                            labelBtn.Foreground = LoColorConstants.Black;
+                            label.Foreground = LoColorConstants.Black;
                         }
                     }
                     // Keeps keyboard focus on the highlighted row so the pad and touch input
@@ -229,10 +229,10 @@ namespace PsmGame
                     row.BackgroundColor = LoColorConstants.White;
                     if (row.Columns.Count > 0)
                     {
-                        var labelBtn = row.Columns[0].Element as UILabel;
-                        if (labelBtn != null)
+                        var label = row.Columns[0].Element as UILabel;
+                        if (label != null)
                         {
-                            labelBtn.Foreground = LoColorConstants.Black;
+                            label.Foreground = LoColorConstants.Black;
                         }
                     }
                 }

@@ -114,11 +114,11 @@ namespace PsmGame
 			m_version = versionPanel.CreateAddChild<UILabel>("label");
 			m_version.Configure(m_renderer, m_resources.TinyFont, c_versionString, LoColorConstants.Black);
 
-			UIFlowLayout exceptionLayout = new UIFlowLayout();
-			exceptionLayout.SetOrientation(UIOrientation.Vertical);
-			exceptionLayout.SetHorizontalAlignment(UIHorizontalAlignment.Right);
-			exceptionLayout.SetVerticalAlignment(UIVerticalAlignment.Bottom);
-			versionPanel.Layout = exceptionLayout;
+			UIFlowLayout versionLayout = new UIFlowLayout();
+			versionLayout.SetOrientation(UIOrientation.Vertical);
+			versionLayout.SetHorizontalAlignment(UIHorizontalAlignment.Right);
+			versionLayout.SetVerticalAlignment(UIVerticalAlignment.Bottom);
+			versionPanel.Layout = versionLayout;
 		}
 		
 		private void CreateScreenTitle(string title)
