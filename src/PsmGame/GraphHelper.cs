@@ -53,14 +53,14 @@ namespace PsmGame
 
             // Starting at 10 keeps the scale at least 10 when the histogram is empty or small, and
             // avoids a zero divisor for bar heights.
-            var max_locs = 10;
+            var max_games = 10;
             foreach (var value in settings.Histogram.Values)
-                max_locs = Math.Max(max_locs, value);
+                max_games = Math.Max(max_games, value);
 
             // One tick per font height of axis, so labels at that spacing never overlap.
             var tick_count = 1 + yaxis_height / settings.TickLabelFont.Size;
             // Rounds the scale up to a multiple of ten so tick values stay whole; 37 becomes 40.
-            max_locs = (max_locs + 9) / 10 * 10;
+            max_games = (max_games + 9) / 10 * 10;
             // Trims the tick count to one more than a multiple of four, so the top value splits
             // into quarters; 11 ticks become 9.
             tick_count = 1 + ((tick_count - 1) / 4) * 4;
@@ -80,10 +80,10 @@ namespace PsmGame
                 ticklabel_label.RelativeY = heading_height - settings.TickLabelFont.Size / 2 + yaxis_height * j / (tick_count - 1);
                 // With a 40 scale and 9 ticks, label i reads i * 40 / 8, giving 0, 5, 10 and so on
                 // up to 40.
-                ticklabel_label.Configure(renderer, settings.TickLabelFont, string.Format("{0}", i * max_locs / (tick_count - 1)), settings.TickLabelColor);
+                ticklabel_label.Configure(renderer, settings.TickLabelFont, string.Format("{0}", i * max_games / (tick_count - 1)), settings.TickLabelColor);
             }
 
-            var max_stage_count = 100;
+            var max_coverage = 100;
             // Eleven labels mark the ten bar boundaries, running 0 to 100 in steps of 10.
             var xtick_count = 11;
             for (var i = 0; i < xtick_count; i++)
@@ -95,7 +95,7 @@ namespace PsmGame
                 ticklabel_label.RelativeX = (y_axis_width - ticklabel_label_width / 2) +
                     ((bar_width + settings.BarPadding * 2) * i);
                 ticklabel_label.RelativeY = heading_height + yaxis_height + tickline_length;
-                ticklabel_label.Configure(renderer, settings.TickLabelFont, string.Format("{0}", i * max_stage_count / (xtick_count - 1)), settings.TickLabelColor);
+                ticklabel_label.Configure(renderer, settings.TickLabelFont, string.Format("{0}", i * max_coverage / (xtick_count - 1)), settings.TickLabelColor);
             }
 
             var y_axis_rect = graph_panel.CreateAddChild<UIRectangle>("y-axis line");
@@ -137,7 +137,7 @@ namespace PsmGame
 
                 // Bar height is scaled to the rounded maximum; with 20 in a bucket, a 40 scale and
                 // a 200-pixel axis, the bar is 100 pixels.
-                var len = count * yaxis_height / max_locs;
+                var len = count * yaxis_height / max_games;
                 if (i == settings.BarIndexToHighlight)
                     color = settings.HighlightedBarColor;
 
