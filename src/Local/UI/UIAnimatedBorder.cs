@@ -32,7 +32,7 @@ namespace Local.UI
         
         public UIAnimatedBorder()
         {
-            Margin = (int)0;
+            Margin = 0;
             AnimationInterval = 500;
             // Stored as a reciprocal so the per-frame ratio is a multiply. It must be recomputed
             // whenever AnimationInterval changes.

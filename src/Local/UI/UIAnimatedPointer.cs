@@ -33,9 +33,9 @@ namespace Local.UI
         
         public UIAnimatedPointer()
         {
-            Margin   = (int)0;
-            Range    = (int)15;
-            Padding  = (int)30;
+            Margin   = 0;
+            Range    = 15;
+            Padding  = 30;
             AnimationInterval = 400;
             InverseAnimationInterval = (1.0f / AnimationInterval);
         }
