@@ -111,8 +111,8 @@ namespace PsmGame
 		{
 			// A quarter turn in table steps; with the current table a quarter turn is two steps,
 			// e.g. Cosine(0) reads entry 2.
-			int PI = SinePrecision / 4;
-			return AdjacentPositionLut[( x + PI ) % SinePrecision];
+			int quarterTurn = SinePrecision / 4;
+			return AdjacentPositionLut[( x + quarterTurn ) % SinePrecision];
 		}
 	}
 }
