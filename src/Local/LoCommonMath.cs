@@ -108,8 +108,7 @@ namespace Local
 					theta += FMath.PI / 2.0f;
 					theta += FMath.PI / numDirections;
 					int thetaAsDirection = (int)(theta * numDirectionsHalved / FMath.PI);
-					int directionEscaped = thetaAsDirection % numDirections;
-					direction = directionEscaped;
+					direction = thetaAsDirection % numDirections;
 				}
 			}
 

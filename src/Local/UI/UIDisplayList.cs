@@ -165,13 +165,11 @@ namespace Local.UI
         {
             // The given width is stored as is. It sets the overlap box for layering, not the width
             // the text is actually drawn at.
-            int actualWidth = (width);
-            
             BlendedTextDrawCall dc = new BlendedTextDrawCall()
             {
                 m_x = x,
                 m_y = y,
-                m_width = actualWidth,
+                m_width = width,
                 m_height = font.Size,
                 m_color = color,
                 m_font = font,
