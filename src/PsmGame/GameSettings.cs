@@ -219,9 +219,9 @@ namespace PsmGame
             int dataSize = 4 + 1 + 1 + 1 + 1 + 1 + 1;
             // The size comes first so a reader that does not know the version can skip the
             // payload.
-            binaryWriter.Write((Int32)dataSize);
-            binaryWriter.Write((Int32)VERSION);
-            binaryWriter.Write((float)SoundVolume);
+            binaryWriter.Write(dataSize);
+            binaryWriter.Write(VERSION);
+            binaryWriter.Write(SoundVolume);
             // Language is stored as one byte, so LanguageID values must stay below 256.
             binaryWriter.Write((byte)Language);
             binaryWriter.Write((byte)((AllowedToPostScores) ? 1 : 0));
@@ -261,12 +261,12 @@ namespace PsmGame
             // those keep their constructor defaults.
             if (dataVersion == 1)
             {
-                SoundVolume = (float) binaryReader.ReadSingle();
+                SoundVolume = binaryReader.ReadSingle();
                 Language = Locale.ConvertToLanguageID(binaryReader.ReadInt32());
             }
             else if (dataVersion == 2)
             {
-                SoundVolume = (float) binaryReader.ReadSingle();
+                SoundVolume = binaryReader.ReadSingle();
                 Language = Locale.ConvertToLanguageID(binaryReader.ReadByte());
                 StageID = (StageID) (binaryReader.ReadByte() % NUMBER_OF_STAGES);
                 EnableDarkness = (binaryReader.ReadByte() == 1);
@@ -274,7 +274,7 @@ namespace PsmGame
             }
             else if (dataVersion == 3)
             {
-                SoundVolume = (float) binaryReader.ReadSingle();
+                SoundVolume = binaryReader.ReadSingle();
                 Language = Locale.ConvertToLanguageID(binaryReader.ReadByte());
                 StageID = (StageID) (binaryReader.ReadByte() % NUMBER_OF_STAGES);
                 EnableDarkness = (binaryReader.ReadByte() == 1);
@@ -283,7 +283,7 @@ namespace PsmGame
             }
             else if (dataVersion == 4)
             {
-                SoundVolume = (float)binaryReader.ReadSingle();
+                SoundVolume = binaryReader.ReadSingle();
                 Language = Locale.ConvertToLanguageID(binaryReader.ReadByte());
                 AllowedToPostScores = (binaryReader.ReadByte() == 1);
                 StageID = (StageID) (binaryReader.ReadByte() % NUMBER_OF_STAGES);
