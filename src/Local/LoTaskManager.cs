@@ -77,7 +77,7 @@ namespace Local
 		/// </param>		
 		public void ChangeBackgroundTask(int taskId)
 		{
-			ChangeTask(0, taskId);
+			ChangeTask((int)TaskType.Background, taskId);
 		}
 		
 		/// <summary>
@@ -89,7 +89,7 @@ namespace Local
 		/// </param>
 		public void ChangeMainTask(int taskId)
 		{
-			ChangeTask(1, taskId);
+			ChangeTask((int)TaskType.Main, taskId);
 		}
 		
 		/// <summary>
@@ -101,7 +101,7 @@ namespace Local
 		/// </param>
 		public void ChangeForegroundTask(int taskId)
 		{
-			ChangeTask(2, taskId);
+			ChangeTask((int)TaskType.Foreground, taskId);
 		}
 		
 		/// <summary>
