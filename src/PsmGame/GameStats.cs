@@ -311,9 +311,7 @@ namespace PsmGame
                 if ( record.StageID == stageID &&
                      ( ( record.ModifierBits ^ modifierMask ) == 0 ) )
                 {
-                    Int32 checkCoverage = CoverageToBucket( record.Coverage );
-
-                    m_values[ checkCoverage ] += 1;
+                    m_values[ CoverageToBucket( record.Coverage ) ] += 1;
                 }
             }
         }

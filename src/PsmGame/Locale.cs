@@ -44,9 +44,7 @@ namespace PsmGame
 			// backwards in settings.
 			int languageCount = (int)LanguageID.Test;
 
-            LanguageID languageID = (LanguageID)((languageIDInt + languageCount) % languageCount);
-
-			return languageID;
+            return (LanguageID)((languageIDInt + languageCount) % languageCount);
 		}
 
 		public static string GetCurrentLanguageName()

@@ -178,14 +178,13 @@ namespace PsmGame
             row.VerticalAlignment = UIVerticalAlignment.Middle;
             var label = row.CreateAddLabel(m_renderer, font, labelTextColor, col0);
             label.HorizontalAlignment = UIHorizontalAlignment.Middle;
-            var labelFont = font;
-            var btn1 = row.CreateAddButton(m_renderer, labelFont, buttonTextColor, col1);
+            var btn1 = row.CreateAddButton(m_renderer, font, buttonTextColor, col1);
             btn1.Background = borderColor;
             btn1.InnerPanel.Background = backgroundColor;
-            var btn2 = row.CreateAddButton(m_renderer, labelFont, buttonTextColor, col2);
+            var btn2 = row.CreateAddButton(m_renderer, font, buttonTextColor, col2);
             btn2.Background = borderColor;
             btn2.InnerPanel.Background = backgroundColor;
-            var btn3 = row.CreateAddButton(m_renderer, labelFont, buttonTextColor, col3);
+            var btn3 = row.CreateAddButton(m_renderer, font, buttonTextColor, col3);
             btn3.Background = borderColor;
             btn3.InnerPanel.Background = backgroundColor;
 
