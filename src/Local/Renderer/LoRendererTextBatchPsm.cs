@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using mmenv = Sce.PlayStation.Core.Environment;
+using Sce.PlayStation.Core.Environment;
 
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Graphics;
@@ -351,7 +351,7 @@ namespace Local.Renderer
                 Console.WriteLine("Exception in GenerateTextureAtlas {0}x{1}", m_width, m_height);
                 Console.WriteLine(e.ToString());
                 LoGlobalExceptionStore.SetLastException(e);
-                mmenv.SystemMemory.Dump();
+                SystemMemory.Dump();
 
                 // After a failure m_texture is null, and the cached instances are still replaced.
                 // Drawing then uses a null texture until the label set changes.
