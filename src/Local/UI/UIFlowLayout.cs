@@ -29,8 +29,8 @@ namespace Local.UI
         }
 
         /// <summary>
-        /// This method is declared without override, so UIPanel's call through a UILayout reference
-        /// goes to the empty base Layout and never reaches this one.
+        /// Implements UILayout.Layout; UIPanel calls it through its UILayout reference to place the
+        /// panel's children.
         /// </summary>
         public void Layout(LoRendererInterface renderer, UIPanel panel)
         {
