@@ -6,8 +6,8 @@ namespace PsmGame
 {
     /// <summary>
     /// The settings stored in memory.
-    /// Can be saved or loaded via an object
-    /// of type SettingsBlockManager.
+    /// Saved through GameSaveData and loaded
+    /// by the loading screen.
     /// </summary>
     class GameSettings
     {

@@ -6,7 +6,7 @@ namespace PsmGame
 {
     /// <summary>
     /// The in-game tickets are stored in this object.
-    /// Can be saved via a BlockManager.
+    /// Saved with the profile through GameSaveData.
     /// </summary>
     class GameTickets
     {
