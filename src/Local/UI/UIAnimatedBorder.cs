@@ -85,7 +85,7 @@ namespace Local.UI
         /// <summary>
         /// Passing a null colorB keeps the current ColorB. ColorA is never changed here.
         /// </summary>
-        public new void Configure(UIElement content, int thickness, float[] colorB = null)
+        public void Configure(UIElement content, int thickness, float[] colorB = null)
         {
             Content = content;
             Thickness = thickness;

@@ -143,7 +143,7 @@ namespace Local.UI
         {
         }
         
-        public new void Configure(UIElement target, LoTexture texture)
+        public void Configure(UIElement target, LoTexture texture)
         {
             Target = target;
             Texture = texture;
